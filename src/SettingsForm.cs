@@ -533,8 +533,8 @@ namespace FilterTemplate
 
             FilterSetting->stride = PreviewLockBitmap.Stride;
             srcPtr = (int*)PreviewLockBitmap.Scan0;
-            // Scan0 is stored as an int, so the address is truncated to 32 bits.
-            FilterSetting->scan0 = (int)srcPtr;
+            // Scan0 is stored pointer-sized, so the whole address reaches the filter.
+            FilterSetting->scan0 = (IntPtr)srcPtr;
 
             // While dragging, only the unfiltered clip is copied for speed; the full filter runs
             // when the mouse is released or a setting changes.
@@ -593,9 +593,7 @@ namespace FilterTemplate
                     }
                     if (SourceRect.X >= maxwidth)
                     {
-                        // Clamped one pixel short of maxwidth, so the largest start is SWidth -
-                        // width - 1.
-                        SourceRect.X = -1 - DestinationRect.Width + SWidth;
+                        SourceRect.X = maxwidth;
                     }
                 }
                 if (DestinationRect.Y == 0)
@@ -608,7 +606,7 @@ namespace FilterTemplate
 
                     if (SourceRect.Y >= maxheight)
                     {
-                        SourceRect.Y = -1 - DestinationRect.Height + SHeight;
+                        SourceRect.Y = maxheight;
                     }
                 }
 
