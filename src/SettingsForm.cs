@@ -164,6 +164,10 @@ namespace FilterTemplate
             {
                 components.Dispose();
             }
+            if (PreviewBitmap != null)
+            {
+                PreviewBitmap.Dispose();
+            }
         }
         protected override void Dispose(bool disposing)
         {
