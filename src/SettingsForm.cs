@@ -530,15 +530,11 @@ namespace FilterTemplate
         {
             BitmapData PreviewLockBitmap = PreviewBitmap.LockBits(new Rectangle(0, 0, PreviewBitmap.Width, PreviewBitmap.Height), ImageLockMode.ReadWrite, pFormat);
 
-            int* srcPtr;
-
             // This sets all the required parameters for the filter
             // Stride, scan pointer addresses, byte depth
 
             FilterSetting->stride = PreviewLockBitmap.Stride;
-            srcPtr = (int*)PreviewLockBitmap.Scan0;
-            // Scan0 is stored pointer-sized, so the whole address reaches the filter.
-            FilterSetting->scan0 = (IntPtr)srcPtr;
+            FilterSetting->scan0 = PreviewLockBitmap.Scan0;
 
             // While dragging, only the unfiltered clip is copied for speed; the full filter runs
             // when the mouse is released or a setting changes.
