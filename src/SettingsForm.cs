@@ -141,16 +141,16 @@ namespace FilterTemplate
             // Nine channel bits, brightness R,G,B in bits 8..6, contrast in 5..3, gamma in 2..0.
             // Example: 0x1C0 (448) checks only the three brightness boxes. Scroll_Change must pack
             // them in the same order.
-            uint b = (uint)(FilterSetting->colorchannel);
-            CheckBoxBrightnessR.Checked = ((b >> 8) & 1) != 0;
-            CheckBoxBrightnessG.Checked = ((b >> 7) & 1) != 0;
-            CheckBoxBrightnessB.Checked = ((b >> 6) & 1) != 0;
-            CheckBoxContrastR.Checked = ((b >> 5) & 1) != 0;
-            CheckBoxContrastG.Checked = ((b >> 4) & 1) != 0;
-            CheckBoxContrastB.Checked = ((b >> 3) & 1) != 0;
-            CheckBoxGammaR.Checked = ((b >> 2) & 1) != 0;
-            CheckBoxGammaG.Checked = ((b >> 1) & 1) != 0;
-            CheckBoxGammaB.Checked = ((b >> 0) & 1) != 0;
+            int channel = FilterSetting->colorchannel;
+            CheckBoxBrightnessR.Checked = ((channel >> 8) & 1) != 0;
+            CheckBoxBrightnessG.Checked = ((channel >> 7) & 1) != 0;
+            CheckBoxBrightnessB.Checked = ((channel >> 6) & 1) != 0;
+            CheckBoxContrastR.Checked = ((channel >> 5) & 1) != 0;
+            CheckBoxContrastG.Checked = ((channel >> 4) & 1) != 0;
+            CheckBoxContrastB.Checked = ((channel >> 3) & 1) != 0;
+            CheckBoxGammaR.Checked = ((channel >> 2) & 1) != 0;
+            CheckBoxGammaG.Checked = ((channel >> 1) & 1) != 0;
+            CheckBoxGammaB.Checked = ((channel >> 0) & 1) != 0;
 
             // Clearing init first lets this call write the settings back, set the percentage
             // labels and draw the first filtered preview.
@@ -644,15 +644,15 @@ namespace FilterTemplate
         {
             if (init == 0)
             {
-                uint channel = (uint)(((CheckBoxBrightnessR.Checked == false) ? 0 : 256) | ((CheckBoxBrightnessG.Checked == false) ? 0 : 128) | ((CheckBoxBrightnessB.Checked == false) ? 0 : 64) | ((CheckBoxContrastR.Checked == false) ? 0 : 32)
-                    | ((CheckBoxContrastG.Checked == false) ? 0 : 16) | ((CheckBoxContrastB.Checked == false) ? 0 : 8) | ((CheckBoxGammaR.Checked == false) ? 0 : 4) | ((CheckBoxGammaG.Checked == false) ? 0 : 2)
-                    | ((CheckBoxGammaB.Checked == false) ? 0 : 1));
+                int channel = (CheckBoxBrightnessR.Checked ? 256 : 0) | (CheckBoxBrightnessG.Checked ? 128 : 0) | (CheckBoxBrightnessB.Checked ? 64 : 0) | (CheckBoxContrastR.Checked ? 32 : 0)
+                    | (CheckBoxContrastG.Checked ? 16 : 0) | (CheckBoxContrastB.Checked ? 8 : 0) | (CheckBoxGammaR.Checked ? 4 : 0) | (CheckBoxGammaG.Checked ? 2 : 0)
+                    | (CheckBoxGammaB.Checked ? 1 : 0);
 
                 FilterSetting->brightness = BrightnessScrollBar.Value;
                 FilterSetting->contrast = ContrastScrollBar.Value;
                 FilterSetting->gamma = GammaScrollBar.Value;
 
-                FilterSetting->colorchannel = ((int)channel);
+                FilterSetting->colorchannel = channel;
 
                 // Brightness maps -255..255 to -100..100%, contrast -127..127 to -100..100%; e.g.
                 // 128 gives 50%. Gamma shows the raw value.
