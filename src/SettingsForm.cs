@@ -80,13 +80,12 @@ namespace FilterTemplate
             {
                 pFormat = PixelFormat.Format8bppIndexed;
                 PreviewBitmap = new Bitmap(Preview.ClientSize.Width, Preview.ClientSize.Height, PixelFormat.Format8bppIndexed);
-                ColorPalette p = PreviewBitmap.Palette;
+                ColorPalette palette = PreviewBitmap.Palette;
                 for (int n = 0; n <= 255; n++)
                 {
-                    Color c = Color.FromArgb(n, n, n);
-                    p.Entries[n] = c;
+                    palette.Entries[n] = Color.FromArgb(n, n, n);
                 }
-                PreviewBitmap.Palette = p;
+                PreviewBitmap.Palette = palette;
                 Width = 475;
             }
             else
@@ -635,8 +634,7 @@ namespace FilterTemplate
             Graphics g = e.Graphics;
             // The bitmap is drawn from its own origin because the clip already puts the source
             // region at 0,0.
-            Rectangle rect = new Rectangle(0, 0, DestinationRect.Width, DestinationRect.Height);
-            Rectangle sourceclipRect = rect;
+            Rectangle sourceclipRect = new Rectangle(0, 0, DestinationRect.Width, DestinationRect.Height);
 
             g.DrawImage(PreviewBitmap, DestinationRect, sourceclipRect, GraphicsUnit.Pixel);
         }
@@ -656,12 +654,9 @@ namespace FilterTemplate
 
                 // Brightness maps -255..255 to -100..100%, contrast -127..127 to -100..100%; e.g.
                 // 128 gives 50%. Gamma shows the raw value.
-                int B = (BrightnessScrollBar.Value * 100) / 255;
-                BrightnessLabel.Text = B + "%";
-                int C = (ContrastScrollBar.Value * 100) / 127;
-                ContrastLabel.Text = C + "%";
-                int G = GammaScrollBar.Value;
-                GammaLabel.Text = G + "%";
+                BrightnessLabel.Text = (BrightnessScrollBar.Value * 100) / 255 + "%";
+                ContrastLabel.Text = (ContrastScrollBar.Value * 100) / 127 + "%";
+                GammaLabel.Text = GammaScrollBar.Value + "%";
                 RefreshPreview(true);
             }
         }
